@@ -223,7 +223,7 @@ namespace KSoNivelBD
             catch (System.TimeoutException timeout_error) { 
                 p_data_out = 0;
                 p_txtError = timeout_error.Message;
-                return (int)0; 
+                return (int)1; 
             }            
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.Message); }
         }

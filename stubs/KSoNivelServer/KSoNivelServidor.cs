@@ -26,7 +26,7 @@ namespace KSoNivelServer
         public static ServiceHost Iniciar(int pPuerto)
         {
             ServiceHost host = new ServiceHost(typeof(KSoNivelServidor));
-            host.AddServiceEndpoint(typeof(IKSoNivelWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pPuerto + "/IKSoNivelWCF");
+            host.AddServiceEndpoint(typeof(IKSoNivelWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pPuerto + "/IKSoNivelWCF");
             host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             host.Open();
             return host;

@@ -206,6 +206,10 @@ namespace KSoNivelBD.Tests
             String texto;
             Assert.Equal(0, nivel.ProgramLogin(new object[] { "ana", "clave" }, out datos, out texto));
             Assert.Equal(1, nivel.GenerarRMT(new object[] { "a" }));
+            g_host.Close();
+            g_host = KSoNivelServidor.Iniciar(int.Parse(g_puerto));
+            Assert.NotEqual(0, nivel.ProgramLogin(new object[] { "ana", "clave" }, out datos, out texto));
+            Assert.False(String.IsNullOrEmpty(texto));
         }
 
         [Fact]
