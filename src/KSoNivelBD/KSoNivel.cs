@@ -216,14 +216,14 @@ namespace KSoNivelBD
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
             catch (System.ServiceModel.CommunicationException communication_error)
             {
-                if (((System.ServiceModel.IClientChannel)(object)com).State != System.ServiceModel.CommunicationState.Opened) 
+                if (((System.ServiceModel.IClientChannel)com).State != System.ServiceModel.CommunicationState.Opened) 
                 { throw new System.Runtime.InteropServices.COMException(communication_error.Message); }
 
                 throw new System.Runtime.InteropServices.COMException(communication_error.Message); }
             catch (System.TimeoutException timeout_error) { 
                 p_data_out = 0;
                 p_txtError = timeout_error.Message;
-                return (int)1; 
+                return 1; 
             }            
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.Message); }
         }
@@ -397,13 +397,13 @@ namespace KSoNivelBD
             if (com != null)
             {
 
-                if (((System.ServiceModel.IClientChannel)(object)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)(object)com).Abort();
+                    ((System.ServiceModel.IClientChannel)com).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)((object)com))).Close();
+                    ((System.ServiceModel.IClientChannel)com).Close();
                 }
             }
         }
