@@ -101,8 +101,7 @@ namespace KSoNivelBD
             try
             {
                 //Extrae información del servidor
-                Object response = com.AS_DataRequest(ProviderName, vData);
-                return response;
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
@@ -111,8 +110,7 @@ namespace KSoNivelBD
                 //Inicializa conexion y vuelve a llamar la funcion
                 InicializaServer();
                 //Extrae información del servidor
-                Object response = com.AS_DataRequest(ProviderName, vData);
-                return response;
+                return com.AS_DataRequest(ProviderName, vData);
             }
             catch (System.TimeoutException timeout_error) { throw new System.Runtime.InteropServices.COMException(timeout_error.GetType().FullName + Message); }
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.GetType().FullName + exception_error.Message); }
@@ -123,8 +121,7 @@ namespace KSoNivelBD
             try
             {
                 //Extrae información del servidor
-                Object response = com.AS_GetProviderNames();
-                return response;
+                return com.AS_GetProviderNames();
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
@@ -133,8 +130,7 @@ namespace KSoNivelBD
                 //Inicializa conexion y vuelve a llamar la funcion
                 InicializaServer();
                 //Extrae información del servidor
-                Object response = com.AS_GetProviderNames();
-                return response;
+                return com.AS_GetProviderNames();
             }
             catch (System.TimeoutException timeout_error) { throw new System.Runtime.InteropServices.COMException(timeout_error.GetType().FullName + Message); }
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.GetType().FullName + exception_error.Message); }
@@ -145,8 +141,7 @@ namespace KSoNivelBD
             try
             {
                 //Extrae información del servidor
-                Object response = com.AS_GetParams(ProviderName, ref OwnerData);
-                return response;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
@@ -155,8 +150,7 @@ namespace KSoNivelBD
                 //Inicializa conexion y vuelve a llamar la funcion
                 InicializaServer();
                 //Extrae información del servidor
-                Object response = com.AS_GetParams(ProviderName, ref OwnerData);
-                return response;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException timeout_error) { throw new System.Runtime.InteropServices.COMException(timeout_error.GetType().FullName + Message); }
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.GetType().FullName + exception_error.Message); }
@@ -167,8 +161,7 @@ namespace KSoNivelBD
             try
             {
                 //Extrae información del servidor
-                Object response = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return response;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
@@ -177,8 +170,7 @@ namespace KSoNivelBD
                 //Inicializa conexion y vuelve a llamar la funcion
                 InicializaServer();
                 //Extrae información del servidor
-                Object response = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return response;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException timeout_error) { throw new System.Runtime.InteropServices.COMException(timeout_error.GetType().FullName + Message); }
             catch (System.Exception exception_error) { throw new System.Runtime.InteropServices.COMException(exception_error.GetType().FullName + exception_error.Message); }
@@ -263,8 +255,7 @@ namespace KSoNivelBD
         {
             try
             {
-                DateTime iResp = com.BuscarFechaServidor();
-                return iResp;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
@@ -315,8 +306,7 @@ namespace KSoNivelBD
             {
                 object[] vDataIN = (object[])pDataIN;
 
-                int iResp= com.GenerarRMT(vDataIN);
-                return iResp;
+                return com.GenerarRMT(vDataIN);
             }
             catch (System.ServiceModel.FaultException fault_error)
             { throw new System.Runtime.InteropServices.COMException(fault_error.Message); }
