@@ -18,8 +18,8 @@ namespace KSoNivelBD
         private Object g_data_out;
         private String g_Txterror;
 
-        private String g_valueA;
-        private String g_valueB;
+        private String g_Servidor;
+        private String g_Puerto;
 
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -359,7 +359,7 @@ namespace KSoNivelBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
@@ -367,13 +367,13 @@ namespace KSoNivelBD
             }
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pServidor, String pPuerto)
         {
             
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pServidor;
+            g_Puerto = pPuerto;
 
-            com = new ServiceWrapper<IKSoNivelWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKSoNivelWCF>(pServidor, pPuerto).Channel;
         }
 
 
@@ -405,7 +405,7 @@ namespace KSoNivelBD
     [ComVisible(true)]
     public interface IKSoNivel
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pServidor, String pPuerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
 
